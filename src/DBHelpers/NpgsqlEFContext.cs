@@ -6,7 +6,7 @@ using Sellerix.Purchases.DAL.Models;
 
 namespace Sellerix.Purchases.DAL.Repository.NpgsqlEF.DBHelpers;
 
-public class NpgsqlEFContext(DbContextOptions<NpgsqlEFContext> options, ILogger<NpgsqlEFContext> logger) : BaseEntityContext(options, logger), INpgsqlEFContext
+public class NpgsqlEFContext(DbContextOptions<NpgsqlEFContext> options, ILogger<NpgsqlEFContext> logger) : BaseEntityContext(options, logger), INpgsqlEFContext, Repository.Base.IPurchaseUnitOfWork
 {
     public DbSet<SubsriptionPurchase> SubsriptionPurchases { get; set; }
     public DbSet<Purchase> Purchases { get; set; }

@@ -75,7 +75,8 @@ namespace Sellerix.Purchases.DAL.Repository.NpgsqlEF.Migrations
                     b.Property<long>("UserId")
                         .HasColumnType("bigint");
 
-                    b.HasKey("Id");
+                    b.HasKey("Id")
+                        .HasName("PK_dbo.Purchases");
 
                     b.ToTable("Purchases", "dbo");
                 });
