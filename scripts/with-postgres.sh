@@ -4,10 +4,8 @@
 # Usage: bash scripts/with-postgres.sh dotnet test
 set -euo pipefail
 
-if ! command -v initdb >/dev/null; then
-  PATH="$(ls -d /usr/lib/postgresql/*/bin | sort -V | tail -n 1):$PATH"
-fi
-port="${PGPORT_THROWAWAY:-54329}"
+bin="$(dirname "$(command -v initdb || ls /usr/lib/postgresql/*/bin/initdb | sort -V | tail -n 1)")"
+port=54329
 dir="$(mktemp -d)"
 as_pg=()
 if [ "$(id -u)" = 0 ]; then
@@ -16,13 +14,13 @@ if [ "$(id -u)" = 0 ]; then
 fi
 
 stop() {
-  "${as_pg[@]}" pg_ctl -D "$dir/data" -m fast stop >/dev/null 2>&1 || true
+  "${as_pg[@]}" "$bin/pg_ctl" -D "$dir/data" -m fast stop >/dev/null 2>&1 || true
   rm -rf "$dir"
 }
 trap stop EXIT
 
-"${as_pg[@]}" initdb -D "$dir/data" -U postgres --auth=trust >/dev/null
-"${as_pg[@]}" pg_ctl -D "$dir/data" -l "$dir/log" -w \
+"${as_pg[@]}" "$bin/initdb" -D "$dir/data" -U postgres --auth=trust >/dev/null
+"${as_pg[@]}" "$bin/pg_ctl" -D "$dir/data" -l "$dir/log" -w \
   -o "-h 127.0.0.1 -p $port -k $dir" start >/dev/null
 
 export ConnectionStrings__PurchaseEntities="Host=127.0.0.1;Port=$port;Username=postgres;Database=purchases"
