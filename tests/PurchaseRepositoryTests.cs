@@ -2,7 +2,6 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Sellerix.Purchases.DAL.Models;
 using Sellerix.Purchases.DAL.Repository;
-using Sellerix.Purchases.DAL.Repository.Base;
 using Sellerix.Purchases.DAL.Repository.NpgsqlEF.DBHelpers;
 using Sellerix.Purchases.Global.Common.Enums;
 using Xunit;
@@ -15,9 +14,6 @@ public class PurchaseRepositoryTests : PurchasesDatabase
 {
     private static IPurchaseRepository Purchases(IServiceScope scope) =>
         scope.ServiceProvider.GetRequiredService<IPurchaseRepository>();
-
-    private static void Save(IServiceScope scope) =>
-        scope.ServiceProvider.GetRequiredService<IPurchaseUnitOfWork>().SaveChanges();
 
     /// <summary>
     /// Saves purchases made by each call of <paramref name="create"/> and returns them.

@@ -2,6 +2,7 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Npgsql;
+using Sellerix.Purchases.DAL.Repository.Base;
 using Sellerix.Purchases.DAL.Repository.NpgsqlEF.DBHelpers;
 using Sellerix.Purchases.DAL.Repository.NpgsqlEF.Extensions;
 
@@ -35,6 +36,9 @@ public abstract class PurchasesDatabase : IDisposable
     }
 
     protected IServiceScope Scope() => Services.CreateScope();
+
+    protected static void Save(IServiceScope scope) =>
+        scope.ServiceProvider.GetRequiredService<IPurchaseUnitOfWork>().SaveChanges();
 
     public void Dispose()
     {

@@ -54,7 +54,7 @@ public class SetupTests() : PurchasesDatabase(migrate: false)
             var purchase = scope.ServiceProvider.GetRequiredService<IPurchaseRepository>()
                 .Create(7, 1, PurchaseStatusType.Completed, "receipt", "t1", null, "pack", null, 1.5f, "1.99", 100);
             scope.ServiceProvider.GetRequiredService<ISubsriptionPurchaseRepository>().Create(7, 0, 200, purchase);
-            scope.ServiceProvider.GetRequiredService<IPurchaseUnitOfWork>().SaveChanges();
+            Save(scope);
             id = purchase.Id;
         }
 

@@ -1,7 +1,6 @@
 using Microsoft.Extensions.DependencyInjection;
 using Sellerix.Purchases.DAL.Models;
 using Sellerix.Purchases.DAL.Repository;
-using Sellerix.Purchases.DAL.Repository.Base;
 using Sellerix.Purchases.Global.Common.Enums;
 using Xunit;
 
@@ -13,9 +12,6 @@ public class SubsriptionPurchaseRepositoryTests : PurchasesDatabase
 {
     private static ISubsriptionPurchaseRepository Subscriptions(IServiceScope scope) =>
         scope.ServiceProvider.GetRequiredService<ISubsriptionPurchaseRepository>();
-
-    private static void Save(IServiceScope scope) =>
-        scope.ServiceProvider.GetRequiredService<IPurchaseUnitOfWork>().SaveChanges();
 
     private long[] SeedPurchases(int count)
     {
