@@ -153,7 +153,7 @@ public class PurchaseRepository : BaseRepository<Purchase, long>, IPurchaseRepos
             // breaks, so a pasted list like "a1, B2;c3" becomes ["a1","b2","c3"] and empty pieces
             // from doubled separators are dropped.
             var separators = new[] { ' ', ',', '/', ';', '\n', '\r' };
-            var transactionId = transactionIdFilter
+            var transactionIds = transactionIdFilter
                 .Trim(separators)
                 .Split(separators, StringSplitOptions.RemoveEmptyEntries)
                 .Select(x => x.ToLower().Trim(separators))
@@ -161,7 +161,7 @@ public class PurchaseRepository : BaseRepository<Purchase, long>, IPurchaseRepos
             
             // Matching lower-cases both sides, so ids differ only by letter case are treated as
             // equal; a purchase with a null TransactionId is never matched.
-            return result.Where(x => transactionId.Contains(x.TransactionId.ToLower())).ToList();
+            return result.Where(x => transactionIds.Contains(x.TransactionId.ToLower())).ToList();
         }
         if (userId.HasValue)
             result = result.Where(x => x.UserId == userId.Value);
