@@ -2,6 +2,7 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Sellerix.Purchases.DAL.Models;
 using Sellerix.Purchases.DAL.Repository;
 using Sellerix.Purchases.DAL.Repository.Base;
 using Sellerix.Purchases.DAL.Repository.NpgsqlEF.DBHelpers;
@@ -21,7 +22,7 @@ context.Database.Migrate();
 var purchases = scope.ServiceProvider.GetRequiredService<IPurchaseRepository>();
 var subscriptions = scope.ServiceProvider.GetRequiredService<ISubsriptionPurchaseRepository>();
 var unitOfWork = scope.ServiceProvider.GetRequiredService<IPurchaseUnitOfWork>();
-string Ids(IEnumerable<Sellerix.Purchases.DAL.Models.Purchase> rows) => string.Join(", ", rows.Select(x => x.Id).Order());
+string Ids(IEnumerable<Purchase> rows) => string.Join(", ", rows.Select(x => x.Id).Order());
 
 var made = new[]
 {

@@ -3,10 +3,11 @@ using Microsoft.Extensions.Logging;
 using Npgsql;
 using Sellerix.DAL.Repositories.Core.DbHelper;
 using Sellerix.Purchases.DAL.Models;
+using Sellerix.Purchases.DAL.Repository.Base;
 
 namespace Sellerix.Purchases.DAL.Repository.NpgsqlEF.DBHelpers;
 
-public class NpgsqlEFContext(DbContextOptions<NpgsqlEFContext> options, ILogger<NpgsqlEFContext> logger) : BaseEntityContext(options, logger), INpgsqlEFContext, Repository.Base.IPurchaseUnitOfWork
+public class NpgsqlEFContext(DbContextOptions<NpgsqlEFContext> options, ILogger<NpgsqlEFContext> logger) : BaseEntityContext(options, logger), INpgsqlEFContext, IPurchaseUnitOfWork
 {
     public DbSet<SubsriptionPurchase> SubsriptionPurchases { get; set; }
     public DbSet<Purchase> Purchases { get; set; }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Sellerix.DAL.Repositories.Core.BaseRepositories;
@@ -24,7 +25,7 @@ namespace Sellerix.Purchases.DAL.Repository.NpgsqlEF.Repositories
 
 		[Obsolete("Please use 'CreateOrUpdateAsync'")]
 		public SubsriptionPurchase CreateOrUpdate(long userId, long purchaseId, int? expiredAt = null,
-			Models.Purchase? purchase = null)
+			Purchase? purchase = null)
 		{
 			var entry = base.FindOrCreate(userId, purchaseId);
 			entry.Update(expiredAt, purchase);
@@ -32,7 +33,7 @@ namespace Sellerix.Purchases.DAL.Repository.NpgsqlEF.Repositories
 		}
 
 		public async Task<SubsriptionPurchase> CreateOrUpdateAsync(long userId, long purchaseId, int? expiredAt = null,
-			Models.Purchase? purchase = null, CancellationToken? cancellationToken = null)
+			Purchase? purchase = null, CancellationToken? cancellationToken = null)
 		{
 			var entry = await base.FindOrCreateAsync(userId, purchaseId, cancellationToken);
 			entry.Update(expiredAt, purchase);
@@ -76,7 +77,7 @@ namespace Sellerix.Purchases.DAL.Repository.NpgsqlEF.Repositories
 			=> QueryInternal(userId, purchaseId, expiredAt);
 
 		// ReSharper disable once EntityFramework.UnsupportedServerSideFunctionCall
-		protected override System.Linq.Expressions.Expression<Func<SubsriptionPurchase, bool>> ByPk(
+		protected override Expression<Func<SubsriptionPurchase, bool>> ByPk(
 			long userId, long purchaseId)
 			=> x => x.UserId == userId && x.PurchaseId == purchaseId;
 	}
